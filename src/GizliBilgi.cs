@@ -239,8 +239,8 @@ namespace GizliBilgi
                                 anahtar = false;
                             }
                         }
-                        else if (loop > 28)
-                            // Bilginin sonu (]]) bulununca dur
+                        else if (loop > 28 && loop % 7 == 0)
+                            // Bilginin sonu (]]) karakter sinirinda bulununca dur
                             anahtar = (tampon.Substring(tampon.Length - 14) != "10111011011101") ?
                                 true : false;
                         // Dongu sartlari
