@@ -5,6 +5,7 @@ namespace GizliBilgi
     using System.Drawing;
     using System.IO;
     using System.Text;
+    using System.Text.RegularExpressions;
     using System.Windows.Forms;
 
     public class GizliBilgi : Form
@@ -79,11 +80,13 @@ namespace GizliBilgi
                     // Metni ozel formata cevir
                     ozelFormatTexti = "[[" + ozelFormatTexti.Replace("Ç", "\\C\\").Replace("ç", "\\c\\").Replace("Ğ", "\\G\\").Replace("ğ", "\\g\\").Replace("İ", "\\I\\").Replace("ı", "\\i\\").Replace("Ö", "\\O\\").Replace("ö", "\\o\\").Replace("Ş", "\\S\\").Replace("ş", "\\s\\").Replace("Ü", "\\U\\").Replace("ü", "\\u\\").Replace(" ", "\\b\\").Replace("0", "\\sifir\\").Replace("1", "\\bir\\").Replace("2", "\\iki\\").Replace("3", "\\uc\\").Replace("4", "\\dort\\").Replace("5", "\\bes\\").Replace("6", "\\alti\\").Replace("7", "\\yedi\\").Replace("8", "\\sekiz\\").Replace("9", "\\dokuz\\") + "]]";
                     // metin textBox'undaki yazinin ASCII koduna cevir
-                    byte[] textASCII = Encoding.ASCII.GetBytes(ozelFormatTexti);
+                    // (cevrilemeyen karakterler, soru isaretinden ayrilsin diye 0 olur)
+                    byte[] textASCII = Encoding.GetEncoding("us-ascii", new EncoderReplacementFallback("\0"),
+                        DecoderFallback.ReplacementFallback).GetBytes(ozelFormatTexti);
                     // ASCII kodunu dondururken yapilan hatalara karsi kontrol mekanizmasi
                     // Metni binary sisteme cevir
                     for (sayac = 0; sayac < textASCII.Length; ++sayac)
-                        if (textASCII[sayac] == 63)
+                        if (textASCII[sayac] == 0)
                             // Eger karakter terclume edilemiyorsa ASCII'dedegildir bayragini kullan
                             ASCII = true;
                         else
@@ -96,11 +99,17 @@ namespace GizliBilgi
                     FileStream kaynakDosya;
                     try
                     {
-                        kaynakDosya = new FileStream(kaynak, FileMode.Open);
+                        kaynakDosya = new FileStream(kaynak, FileMode.Open, FileAccess.Read);
                     }
                     catch (FileNotFoundException hata_yaz)
                     {
                         MessageBox.Show("Kaynak dosya bulunamadı!\n" + hata_yaz.Message);
+                        hata = true;
+                        return;
+                    }
+                    catch (Exception hata_yaz) when (hata_yaz is IOException || hata_yaz is UnauthorizedAccessException)
+                    {
+                        MessageBox.Show("Kaynak dosya açılamadı!\n" + hata_yaz.Message);
                         hata = true;
                         return;
                     }
@@ -110,7 +119,7 @@ namespace GizliBilgi
                     {
                         hedefDosya = new FileStream(hedef, FileMode.Create);
                     }
-                    catch (IOException hata_hedef)
+                    catch (Exception hata_hedef) when (hata_hedef is IOException || hata_hedef is UnauthorizedAccessException)
                     {
                         kaynakDosya.Close();
                         MessageBox.Show("Hedef dosya açılamadı!\n" + hata_hedef.Message);
@@ -147,9 +156,12 @@ namespace GizliBilgi
                             }
                             // Kaynak dosyanin sonuna kadar devam et
                         } while (birBasamak != -1);
+                        // Kaynak dosya butun bitleri almaya yetmediyse basari bildirme
+                        if (sayac < loop_boyu)
+                            MessageBox.Show("Kaynak dosya, metni gizlemek için çok küçük!");
                         // Degiskenimiz daha once haberiniz olmadan ASCII'de tespit 
                         // edilemedigini biliyorsa buna gore mesaj ver
-                        if (ASCII)
+                        else if (ASCII)
                             MessageBox.Show("İşlem tamamlandı!\nNOT: Girilen metinde ASCII'de olmayan " +
                                 "karakterler tespit edildi!");
                         else
@@ -197,11 +209,17 @@ namespace GizliBilgi
                 FileStream kaynakDosya;
                 try
                 {
-                    kaynakDosya = new FileStream(kaynak, FileMode.Open);
+                    kaynakDosya = new FileStream(kaynak, FileMode.Open, FileAccess.Read);
                 }
                 catch (FileNotFoundException hata_oku)
                 {
                     MessageBox.Show("Kaynak dosya bulunamadı!\n" + hata_oku.Message);
+                    hata = true;
+                    return;
+                }
+                catch (Exception hata_oku) when (hata_oku is IOException || hata_oku is UnauthorizedAccessException)
+                {
+                    MessageBox.Show("Kaynak dosya açılamadı!\n" + hata_oku.Message);
                     hata = true;
                     return;
                 }
@@ -269,7 +287,9 @@ namespace GizliBilgi
                     }
                     // Tum isaretlemler (\sifir, \bir, \iki, vb.)
                     // Tum turkce karakter kökleri (\S, \G, \U, vb.)
-                    yigin = yigin.Replace("\\C\\", "Ç").Replace("\\c\\", "ç").Replace("\\G\\", "Ğ").Replace("\\g\\", "ğ").
+                    // Kodlar sagdan sola birer birer cevrilir; iki kodun arasindaki tek harf (" o " gibi) kod sanilmaz
+                    yigin = Regex.Replace(yigin, @"\\(C|c|G|g|I|i|O|o|S|s|U|u|b|sifir|bir|iki|uc|dort|bes|alti|yedi|sekiz|dokuz)\\",
+                        kod => kod.Value.Replace("\\C\\", "Ç").Replace("\\c\\", "ç").Replace("\\G\\", "Ğ").Replace("\\g\\", "ğ").
                         Replace("\\I\\", "İ").Replace("\\i\\", "ı").
                         Replace("\\O\\", "Ö").Replace("\\o\\", "ö").
                         Replace("\\S\\", "Ş").Replace("\\s\\", "ş").
@@ -277,7 +297,7 @@ namespace GizliBilgi
                         Replace("\\sifir\\", "0").Replace("\\bir\\", "1").Replace("\\iki\\", "2").
                         Replace("\\uc\\", "3").Replace("\\dort\\", "4").Replace("\\bes\\", "5").
                         Replace("\\alti\\", "6").Replace("\\yedi\\", "7").Replace("\\sekiz\\", "8").
-                        Replace("\\dokuz\\", "9");
+                        Replace("\\dokuz\\", "9"), RegexOptions.RightToLeft);
                     if (yigin.Length > 4)
                     {
                         // Cift kosede isaretleme yapildigindan bilgi cekerken bunlari silelim

@@ -78,7 +78,15 @@ namespace GizliBilgi.Tests
                 pencere.Shown += delegate
                 {
                     zamanlayici.Start();
-                    ((Button)pencere.Controls[dugme]).PerformClick();
+                    // Yakalanmayan bir hata, pencere kapanmadan sonraki testleri kilitlemesin diye mesaj olarak alinir
+                    try
+                    {
+                        ((Button)pencere.Controls[dugme]).PerformClick();
+                    }
+                    catch (Exception hata)
+                    {
+                        sonuc.Mesajlar.Add(hata.Message);
+                    }
                     zamanlayici.Stop();
                     sonuc.Metin = pencere.Controls["metin"].Text;
                     pencere.Close();
@@ -127,7 +135,10 @@ namespace GizliBilgi.Tests
         public void BilgiYaz_MetniKopyaninSonBitlerineGizler()
         {
             string kaynak = Resim(), hedef = Path.Combine(klasor, "hedef.bmp");
-            Sonuc sonuc = Bas("butonyaz", "Çağ 2013 şöyle ÜİĞ", "abc", kaynak, hedef);
+            Sonuc sonuc;
+            // Baska bir programin okumak icin actigi kaynak da kullanilabilir
+            using (File.OpenRead(kaynak))
+                sonuc = Bas("butonyaz", "Çağ 2013 şöyle ÜİĞ?", "abc", kaynak, hedef);
             Assert.StartsWith("İşlem başarıyla tamamlandı!", sonuc.Mesajlar.Single());
             byte[] once = File.ReadAllBytes(kaynak), sonra = File.ReadAllBytes(hedef);
             Assert.Equal(once.Length, sonra.Length);
@@ -146,14 +157,18 @@ namespace GizliBilgi.Tests
             Assert.Equal(new[] { "Lütfen kaynak ve hedef dosya seçin!" }, Bas("butonyaz", "x", "", (string)null).Mesajlar);
             Sonuc ascii = Bas("butonyaz", "café", "", Resim(), Path.Combine(klasor, "hedef.bmp"));
             Assert.StartsWith("İşlem tamamlandı!\nNOT: Girilen metinde ASCII'de olmayan", ascii.Mesajlar.Single());
+            string kaynak = Resim();
+            using (new FileStream(kaynak, FileMode.Open, FileAccess.Read, FileShare.None))
+                Assert.StartsWith("Kaynak dosya açılamadı!", Bas("butonyaz", "x", "", kaynak, Path.Combine(klasor, "yeni.bmp")).Mesajlar.Single());
         }
 
         [Fact]
         public void BilgiOku_GizlenenMetniAyniParolaylaGeriOkur()
         {
             string kaynak = Resim();
-            // "nn" icindeki bitler karakter sinirinda olmayan bir bitis isareti (]]) olusturur
-            foreach (string yazi in new[] { "Çağ 2013 şöyle ÜİĞ", "Benim annem geldi" })
+            // "nn" icindeki bitler karakter sinirinda olmayan bir bitis isareti (]]) olusturur; "?" de bir karakterdir;
+            // " o " bosluk kodlari arasinda \o\ gibi gorunur
+            foreach (string yazi in new[] { "Çağ 2013 şöyle ÜİĞ", "Benim annem o gün geldi mi?" })
             {
                 string hedef = Path.Combine(klasor, yazi.Length + ".bmp");
                 Bas("butonyaz", yazi, "abc", kaynak, hedef);
@@ -171,6 +186,8 @@ namespace GizliBilgi.Tests
             Assert.Equal("önceki", yanlis.Metin);
             Assert.Equal(new[] { "Bu dosyaya daha önce bilgi gizlenmedi!" }, Bas("butonoku", "", "", kaynak).Mesajlar);
             Assert.Equal(new[] { "Lütfen kaynak dosya seçin!" }, Bas("butonoku", "", "", (string)null).Mesajlar);
+            using (new FileStream(hedef, FileMode.Open, FileAccess.Read, FileShare.None))
+                Assert.StartsWith("Kaynak dosya açılamadı!", Bas("butonoku", "", "", hedef).Mesajlar.Single());
         }
 
         [Fact]
