@@ -259,8 +259,7 @@ namespace GizliBilgi
                         }
                         else if (loop > 28 && loop % 7 == 0)
                             // Bilginin sonu (]]) karakter sinirinda bulununca dur
-                            anahtar = (tampon.Substring(tampon.Length - 14) != "10111011011101") ?
-                                true : false;
+                            anahtar = tampon.Substring(tampon.Length - 14) != "10111011011101";
                         // Dongu sartlari
                     } while ((birBasamak != -1) && (anahtar == true));
                     // Islemimizi tamamladiysak kaynak dosyayi kapat
