@@ -27,7 +27,7 @@ namespace GizliBilgi
             // Metin yazmada hata olusturacak degisken
             bool hata = false;
             // Bazi karakterlerin ASCII'de olmadigini gosterecek bayrak
-            bool ASCII = false;
+            bool ASCIIDisi = false;
             // Kaynak dosyadan okunan byte
             int birBasamak = 0;
             // Dongu icerisindeki sayac
@@ -88,7 +88,7 @@ namespace GizliBilgi
                     for (sayac = 0; sayac < textASCII.Length; ++sayac)
                         if (textASCII[sayac] == 0)
                             // Eger karakter terclume edilemiyorsa ASCII'dedegildir bayragini kullan
-                            ASCII = true;
+                            ASCIIDisi = true;
                         else
                             // Gizlenecek metin uzunlugunu bulmak icin butun karakterlerin 
                             // binary sistemdeki karsiliklarini birlestir
@@ -161,7 +161,7 @@ namespace GizliBilgi
                             MessageBox.Show("Kaynak dosya, metni gizlemek için çok küçük!");
                         // Degiskenimiz daha once haberiniz olmadan ASCII'de tespit 
                         // edilemedigini biliyorsa buna gore mesaj ver
-                        else if (ASCII)
+                        else if (ASCIIDisi)
                             MessageBox.Show("İşlem tamamlandı!\nNOT: Girilen metinde ASCII'de olmayan " +
                                 "karakterler tespit edildi!");
                         else
